@@ -6,7 +6,7 @@ namespace FENRERA
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface IPortHandlerDoneEvents
 	{
-		void TransDone();
+		void TransactionDoneEvent(string msg);
 	}
 
 	public interface IPortHandlerDoneEvents_Event

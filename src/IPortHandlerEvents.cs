@@ -6,7 +6,7 @@ namespace FENRERA
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface IPortHandlerEvents
 	{
-		void PosInfo(string cardno);
+		void PosInfoEvent(string cardno);
 	}
 
 	public interface IPortHandlerEvents_Event

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using Xunit;
 
 namespace FENRERA
@@ -13,6 +14,22 @@ namespace FENRERA
 		public void Call(string value)
 		{
 			m_values.Add(value);
+		}
+	}
+
+	public static class ComSink
+	{
+		// a COM sink reaches only the events named and typed as the source interface's methods
+		public static void AssertReachesEvents(Type source)
+		{
+			ComSourceInterfacesAttribute attribute = (ComSourceInterfacesAttribute)Attribute.GetCustomAttribute(source, typeof(ComSourceInterfacesAttribute));
+			foreach (MethodInfo method in source.Assembly.GetType(attribute.Value).GetMethods())
+			{
+				EventInfo raised = source.GetEvent(method.Name);
+				Assert.NotNull(raised);
+				Assert.Equal(Array.ConvertAll(method.GetParameters(), p => p.ParameterType),
+					Array.ConvertAll(raised.EventHandlerType.GetMethod("Invoke").GetParameters(), p => p.ParameterType));
+			}
 		}
 	}
 
@@ -40,6 +57,7 @@ namespace FENRERA
 			source.RemoveEventHandler(byMethod, EventCondition.FireToNoSubscriber);
 			source.TriggerEvent("3700");
 			Assert.Empty(got);
+			ComSink.AssertReachesEvents(typeof(ExtendedPortHandlerDelegate));
 		}
 
 		[Fact]
@@ -107,6 +125,7 @@ namespace FENRERA
 			source.RemoveEventHandler(byMethod, EventCondition.FireToNoSubscriber);
 			source.TriggerEvent("declined");
 			Assert.Empty(got);
+			ComSink.AssertReachesEvents(typeof(ExtendedPortHandlerDoneDelegate));
 		}
 
 		[Fact]

@@ -13,7 +13,7 @@ namespace FENRERA
 		private static Object m_EventLock = new Object();
 		private Object m_scriptCallbackObject = null;
 
-		private PosInfoDelegate m_tickDelegate;
+		private PosInfoDelegate m_posInfoDelegate;
 		// Add new Event 
 		public event PosInfoDelegate PosInfoEvent
 		{				
@@ -31,19 +31,19 @@ namespace FENRERA
 
 		public ExtendedPortHandlerDelegate()
 		{
-			m_tickDelegate = null;
+			m_posInfoDelegate = null;
 			m_cardno = "0";
 		}
 		public ExtendedPortHandlerDelegate(ExtendedPortHandlerDelegate other)
 		{
 			if(other != null)
 			{
-				m_tickDelegate = other.m_tickDelegate;
+				m_posInfoDelegate = other.m_posInfoDelegate;
 				m_cardno = other.m_cardno;
 			}
 			else
 			{
-				m_tickDelegate = null;
+				m_posInfoDelegate = null;
 				m_cardno = "0";
 			}
 		}
@@ -86,10 +86,10 @@ namespace FENRERA
 		{
 			lock(m_EventLock)
 			{
-				if(m_tickDelegate != null)
-					m_tickDelegate += handler;
+				if(m_posInfoDelegate != null)
+					m_posInfoDelegate += handler;
 				else
-					m_tickDelegate = handler;
+					m_posInfoDelegate = handler;
 			}
 
 			switch (condition) 
@@ -116,8 +116,8 @@ namespace FENRERA
 			}
 			lock(m_EventLock)
 			{
-				if(m_tickDelegate != null)
-					m_tickDelegate -= handler;
+				if(m_posInfoDelegate != null)
+					m_posInfoDelegate -= handler;
 			}
 		}
 
@@ -170,7 +170,7 @@ namespace FENRERA
 			PosInfoDelegate handler = null;
 			lock(m_EventLock)
 			{
-				handler = m_tickDelegate;				
+				handler = m_posInfoDelegate;				
 				m_cardno = cardno;
 			}
 

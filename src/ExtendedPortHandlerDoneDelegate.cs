@@ -14,7 +14,7 @@ namespace FENRERA
 		private static Object m_EventLock = new Object();
 		private Object m_scriptCallbackObject = null;
 
-		private TransactionDoneDelegate m_tickDelegate;
+		private TransactionDoneDelegate m_transactionDoneDelegate;
 		// Add new Event 
 		public event TransactionDoneDelegate TransactionDoneEvent
 		{				
@@ -32,19 +32,19 @@ namespace FENRERA
 
 		public ExtendedPortHandlerDoneDelegate()
 		{
-			m_tickDelegate = null;
+			m_transactionDoneDelegate = null;
 			m_lastData = "0";
 		}
 		public ExtendedPortHandlerDoneDelegate(ExtendedPortHandlerDoneDelegate other)
 		{
 			if(other != null)
 			{
-				m_tickDelegate = other.m_tickDelegate;
+				m_transactionDoneDelegate = other.m_transactionDoneDelegate;
 				m_lastData = other.m_lastData;
 			}
 			else
 			{
-				m_tickDelegate = null;
+				m_transactionDoneDelegate = null;
 				m_lastData = "0";
 			}
 		}
@@ -87,10 +87,10 @@ namespace FENRERA
 		{
 			lock(m_EventLock)
 			{
-				if(m_tickDelegate != null)
-					m_tickDelegate += handler;
+				if(m_transactionDoneDelegate != null)
+					m_transactionDoneDelegate += handler;
 				else
-					m_tickDelegate = handler;
+					m_transactionDoneDelegate = handler;
 			}
 
 			switch (condition) 
@@ -117,8 +117,8 @@ namespace FENRERA
 			}
 			lock(m_EventLock)
 			{
-				if(m_tickDelegate != null)
-					m_tickDelegate -= handler;
+				if(m_transactionDoneDelegate != null)
+					m_transactionDoneDelegate -= handler;
 			}
 		}
 
@@ -171,7 +171,7 @@ namespace FENRERA
 			TransactionDoneDelegate handler = null;
 			lock(m_EventLock)
 			{
-				handler = m_tickDelegate;				
+				handler = m_transactionDoneDelegate;				
 				m_lastData = msg;
 			}
 
